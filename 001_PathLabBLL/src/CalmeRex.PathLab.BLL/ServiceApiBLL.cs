@@ -28,6 +28,7 @@ namespace CalmeRex.PathLab.BLL
                 }
                 if (request.APIUserID.Trim() == response.ServiceAPI.UserID.Trim() && request.APIKey.Trim() == response.ServiceAPI.APIKey.Trim())
                 {
+                    objServiceApiDAL.UpdateUsageCount(new ServiceAPIRequestObject() { ServiceAPI = response.ServiceAPI });
                     return new ResponseObject() { ResponseCode = 0, ResponseMessage = "Success" };
                 }
                 throw new CustomException("Invalid API Call. Please check User ID or API Key.");
@@ -46,7 +47,7 @@ namespace CalmeRex.PathLab.BLL
         {
             try
             {
-                return new ResponseObject() { ResponseCode = 0, ResponseMessage = "Success" };
+                return GetAPI(new RequestObject(apiUser, apiKey, ip));
             }
             catch (CustomException ce)
             {

@@ -77,7 +77,7 @@ namespace CalmeRex.PathLab.DAL
                 using(SqlConnection conn = new SqlConnection(clsql.Connection.ConnectionString))
                 {
                     conn.Open();
-                    SqlCommand cmd = new SqlCommand("UPDATE ORDERS SET ISDELETED=0 WHERE ID=@ID",conn);
+                    SqlCommand cmd = new SqlCommand("UPDATE ORDERS SET ISREJECTED=1 WHERE ID=@ID",conn);
                     cmd.Parameters.AddWithValue("@ID", request.Order.ID);
                     if (cmd.ExecuteNonQuery()>0)
                     {
@@ -326,7 +326,7 @@ namespace CalmeRex.PathLab.DAL
                                      Amount=Convert.ToDecimal(subtable.Rows[i]["Amount"]), ID=Convert.ToInt64(subtable.Rows[i]["ID"]),
                                       IsPackage=false
                                      };
-                                     detail.Package=new Package 
+                                     detail.Test=new Test 
                                      { 
                                      ID=Convert.ToInt32(subtable.Rows[i]["ItemID"])
                                      };

@@ -53,7 +53,11 @@ namespace CalmeRex.PathLab.DAL
 
         public ResponseObject SendSMS(string mobile, string message)
         {
-            return null;
+            using (System.Net.WebClient client = new System.Net.WebClient())
+            {
+                client.DownloadString(string.Format(System.Configuration.ConfigurationManager.AppSettings["SMSGatewayURL"], Uri.EscapeDataString(mobile), Uri.EscapeDataString(message)));
+            }
+            return new ResponseObject { ResponseCode = 0, ResponseMessage = "SMS sent successfully." };
         }
 
     }
