@@ -1,5 +1,6 @@
 using System;
 using System.Configuration;
+using System.Data.SqlClient;
 using System.Diagnostics;
 using System.IO;
 using System.Net;
@@ -18,6 +19,8 @@ namespace CalmeRex.PathLab.Tests
         public static readonly Configuration Config = ConfigurationManager.OpenMappedExeConfiguration(
             new ExeConfigurationFileMap { ExeConfigFilename = Path.Combine(Root, "002_CoreService", "App.config") }, ConfigurationUserLevel.None);
         public static readonly string ServiceURL = Config.AppSettings.Settings["ServiceURL"].Value;
+        public const string ApiUser = "tester", ApiKey = "test-key", IP = "127.0.0.1", Account = ApiUser + "/" + ApiKey;
+        private static int mobiles;
 
         private readonly Process start;
 
@@ -29,6 +32,7 @@ namespace CalmeRex.PathLab.Tests
                 try
                 {
                     new WebClient().DownloadString(ServiceURL + "/GetIPAddress");
+                    Scalar("INSERT INTO SERVICEAPI(USERID, APIKEY, IPADDRESS, BYPASSIP, USAGELIMIT, ISACTIVE) VALUES('" + ApiUser + "', '" + ApiKey + "', '" + IP + "', 0, 0, 1)");
                     return;
                 }
                 catch (WebException)
@@ -62,6 +66,39 @@ namespace CalmeRex.PathLab.Tests
                 client.Headers[HttpRequestHeader.ContentType] = "application/json";
                 return Read<T>(client.UploadData(ServiceURL + "/" + path, body.ToArray()));
             }
+        }
+
+        /// <summary>
+        /// Runs SQL on the service's database and returns the first value of its last result, if any.
+        /// </summary>
+        public static object Scalar(string sql)
+        {
+            using (SqlConnection connection = new SqlConnection(Config.ConnectionStrings.ConnectionStrings["PathLab"].ConnectionString))
+            {
+                connection.Open();
+                return new SqlCommand(sql, connection).ExecuteScalar();
+            }
+        }
+
+        /// <summary>
+        /// Runs an INSERT and returns the new row's ID.
+        /// </summary>
+        public static int Insert(string sql)
+        {
+            return Convert.ToInt32(Scalar(sql + "; SELECT SCOPE_IDENTITY()"));
+        }
+
+        public static string NewMobile()
+        {
+            return "98" + Interlocked.Increment(ref mobiles).ToString("D8");
+        }
+
+        /// <summary>
+        /// The SMS that the gateway stand-in has received, one "NUMBER: TEXT" a line.
+        /// </summary>
+        public static string SentSMS()
+        {
+            return new WebClient().DownloadString(new Uri(Config.AppSettings.Settings["SMSGatewayURL"].Value).GetLeftPart(UriPartial.Authority));
         }
 
         private static T Read<T>(byte[] json)

@@ -1,0 +1,105 @@
+using System;
+using CalmeRex.PathLab.DTO;
+using Xunit;
+using static CalmeRex.PathLab.Tests.ServiceFixture;
+
+namespace CalmeRex.PathLab.Tests
+{
+    [Collection("Service")]
+    public class UserTests
+    {
+        private static UserRequestObject Request(string mobile, string password = null, string otp = null)
+        {
+            return new UserRequestObject
+            {
+                APIUserID = ApiUser, APIKey = ApiKey, IPAddress = IP,
+                User = new User { Mobile = mobile, Name = "Asha", UnencryptedPassword = password, OTP = otp }
+            };
+        }
+
+        private static string Register(string mobile)
+        {
+            Assert.Equal(0, Post<UserResponseObject>("RegisterUser", Request(mobile, "secret")).ResponseCode);
+            return (string)Scalar("SELECT OTP FROM USERS WHERE MOBILE='" + mobile + "'");
+        }
+
+        [Fact]
+        public void RegisterUser_StoresTheUserNotVerifiedWithAnOTPAndAnEncryptedPassword()
+        {
+            string mobile = NewMobile();
+
+            UserResponseObject response = Post<UserResponseObject>("RegisterUser", Request(mobile, "secret"));
+
+            Assert.Equal(0, response.ResponseCode);
+            Assert.False(response.User.IsOTPVerified);
+            Assert.Matches("^[0-9]{4}$", (string)Scalar("SELECT OTP FROM USERS WHERE MOBILE='" + mobile + "'"));
+            Assert.NotEqual("secret", Scalar("SELECT PASSWORD FROM USERS WHERE MOBILE='" + mobile + "'"));
+        }
+
+        [Fact]
+        public void RegisterUser_RefusesAMobileAlreadyVerified()
+        {
+            string mobile = NewMobile();
+            Post<UserResponseObject>("VerifyOTP", Request(mobile, otp: Register(mobile)));
+
+            UserResponseObject response = Post<UserResponseObject>("RegisterUser", Request(mobile, "other"));
+
+            Assert.Equal(2, response.ResponseCode);
+            Assert.StartsWith("This mobile number is already registered.", response.ResponseMessage);
+        }
+
+        [Fact]
+        public void VerifyOTP_VerifiesTheUserWithTheRightOTPOnly()
+        {
+            string mobile = NewMobile();
+            string otp = Register(mobile);
+
+            UserResponseObject wrong = Post<UserResponseObject>("VerifyOTP", Request(mobile, otp: otp == "1111" ? "2222" : "1111"));
+            UserResponseObject right = Post<UserResponseObject>("VerifyOTP", Request(mobile, otp: otp));
+
+            Assert.Equal("Invalid OTP. Please try again.", wrong.ResponseMessage);
+            Assert.Equal(0, right.ResponseCode);
+            Assert.True(Convert.ToBoolean(Scalar("SELECT ISOTPVERIFIED FROM USERS WHERE MOBILE='" + mobile + "'")));
+        }
+
+        [Fact]
+        public void ResendOTP_SendsTheOTPBySMS()
+        {
+            string mobile = NewMobile();
+            string otp = Register(mobile);
+
+            UserResponseObject response = Post<UserResponseObject>("ResendOTP", Request(mobile));
+
+            Assert.Equal(0, response.ResponseCode);
+            Assert.Contains(mobile + ": OTP to verify your mobile is " + otp, SentSMS());
+        }
+
+        [Fact]
+        public void UserLogin_AcceptsTheRightPasswordOnly()
+        {
+            string mobile = NewMobile();
+            Register(mobile);
+
+            UserResponseObject right = Post<UserResponseObject>("UserLogin", Request(mobile, "secret"));
+            UserResponseObject wrong = Post<UserResponseObject>("UserLogin", Request(mobile, "Secret"));
+
+            Assert.Equal(0, right.ResponseCode);
+            Assert.Equal(mobile, right.User.Mobile);
+            Assert.True(right.User.ID > 0);
+            Assert.Equal(2, wrong.ResponseCode);
+            Assert.Equal("Invalid Mobile Number or Password.", wrong.ResponseMessage);
+        }
+
+        [Fact]
+        public void GetUserByMobile_AnswersTheUser()
+        {
+            string mobile = NewMobile();
+            Register(mobile);
+
+            UserResponseObject response = Get<UserResponseObject>("GetUserByMobile/" + Account + "/" + mobile);
+
+            Assert.Equal(0, response.ResponseCode);
+            Assert.Equal("Asha", response.User.Name);
+        }
+    }
+}
