@@ -67,6 +67,19 @@ namespace CalmeRex.PathLab.Tests
             Assert.Contains(mobile + ": Your report is ready.", SentSMS());
         }
 
+        [Fact]
+        public void SendNotification_AnswersADatabaseFaultWithCode1AndSendsNothing()
+        {
+            string mobile = NewMobile();
+            NotificationItemResponseObject response = Post<NotificationItemResponseObject>("SendNotification", new NotificationItemRequestObject(ApiUser, ApiKey, IP)
+            {
+                Notification = new NotificationItem { Name = "Asha", Mobile = mobile, Message = null }
+            });
+
+            Assert.Equal(1, response.ResponseCode);
+            Assert.DoesNotContain(mobile, SentSMS());
+        }
+
         private static int AddReport(int user)
         {
             int order = Insert("INSERT INTO ORDERS(ORDERDATE, USERID, AREAID, ORDERAMOUNT, PAYMENTMODE) VALUES(GETDATE(), " + user + ", 0, 100, 'COD')");

@@ -28,14 +28,26 @@ namespace CalmeRex.PathLab.DAL
 
         /// <summary>
         /// Runs an INSERT, UPDATE or DELETE. IsSuccess tells if any row was changed.
+        /// A connection that was closed is opened for the command and closed again.
         /// </summary>
         public void InsertData(SqlCommand cmd)
         {
-            if (cmd.Connection.State == ConnectionState.Closed)
+            bool opened = cmd.Connection.State == ConnectionState.Closed;
+            try
             {
-                cmd.Connection.Open();
+                if (opened)
+                {
+                    cmd.Connection.Open();
+                }
+                IsSuccess = cmd.ExecuteNonQuery() > 0;
             }
-            IsSuccess = cmd.ExecuteNonQuery() > 0;
+            finally
+            {
+                if (opened)
+                {
+                    cmd.Connection.Close();
+                }
+            }
         }
 
         public DateTime GetIndianStandardTime()
