@@ -102,7 +102,7 @@ namespace CalmeRex.PathLab.Tests
         [Fact]
         public void GetReportsByUser_AnswersTheReportsOfTheUsersOrders()
         {
-            int user = Insert("INSERT INTO USERS(MOBILE, NAME, ISACTIVE, REGISTEREDON, ISDELETED, ISOTPVERIFIED) VALUES('" + NewMobile() + "', 'Ravi', 1, GETDATE(), 0, 1)");
+            int user = AddUser();
             int first = AddReport(user), second = AddReport(user);
 
             PathReportItemResponseObject response = Get<PathReportItemResponseObject>("GetReportsByUser/" + Account + "/" + user);

@@ -10,11 +10,6 @@ namespace CalmeRex.PathLab.Tests
     [Collection("Service")]
     public class OrderTests
     {
-        private static int AddUser()
-        {
-            return Insert("INSERT INTO USERS(MOBILE, NAME, ISACTIVE, REGISTEREDON, ISDELETED, ISOTPVERIFIED) VALUES('" + NewMobile() + "', 'Ravi', 1, GETDATE(), 0, 1)");
-        }
-
         private static int PlaceOrder(int user, int area, params OrderDetail[] items)
         {
             OrderResponseObject response = Post<OrderResponseObject>("PlaceOrder", new OrderRequestObject(ApiUser, ApiKey, IP)

@@ -14,7 +14,7 @@ namespace CalmeRex.PathLab.Tests
             return Insert("INSERT INTO PACKAGES(PACKAGENAME, RATE, DISCOUNT, ISVISIBLE, CREATEDON, ISFEATUREDITEM) VALUES('" + name + "', 1200.50, 100, 1, GETDATE(), " + featured + ")");
         }
 
-        public static int AddTest(string name)
+        private static int AddTest(string name)
         {
             return Insert("INSERT INTO TESTS(CODE, TESTNAME, RATE) VALUES('" + name.ToUpper() + "', '" + name + "', 250.75)");
         }

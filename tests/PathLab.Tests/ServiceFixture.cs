@@ -88,6 +88,14 @@ namespace CalmeRex.PathLab.Tests
             return Convert.ToInt32(Scalar(sql + "; SELECT SCOPE_IDENTITY()"));
         }
 
+        /// <summary>
+        /// Adds an active, verified user named Ravi and returns its ID.
+        /// </summary>
+        public static int AddUser()
+        {
+            return Insert("INSERT INTO USERS(MOBILE, NAME, ISACTIVE, REGISTEREDON, ISDELETED, ISOTPVERIFIED) VALUES('" + NewMobile() + "', 'Ravi', 1, GETDATE(), 0, 1)");
+        }
+
         public static string NewMobile()
         {
             return "98" + Interlocked.Increment(ref mobiles).ToString("D8");
