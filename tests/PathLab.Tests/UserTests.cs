@@ -37,6 +37,18 @@ namespace CalmeRex.PathLab.Tests
         }
 
         [Fact]
+        public void RegisterUser_RegistersAnUnverifiedMobileAgainOnItsOwnRow()
+        {
+            string mobile = NewMobile();
+            Register(mobile);
+
+            Assert.Equal(0, Post<UserResponseObject>("RegisterUser", Request(mobile, "other")).ResponseCode);
+
+            Assert.Equal(1L, Convert.ToInt64(Scalar("SELECT COUNT(*) FROM USERS WHERE MOBILE='" + mobile + "'")));
+            Assert.Equal(0, Post<UserResponseObject>("UserLogin", Request(mobile, "other")).ResponseCode);
+        }
+
+        [Fact]
         public void RegisterUser_RefusesAMobileAlreadyVerified()
         {
             string mobile = NewMobile();
@@ -63,13 +75,33 @@ namespace CalmeRex.PathLab.Tests
         }
 
         [Fact]
+        public void VerifyOTP_RefusesAnOTPPastItsTimeOrItsAttemptsUntilANewOneIsSent()
+        {
+            string late = NewMobile(), guessed = NewMobile();
+            string lateOTP = Register(late), guessedOTP = Register(guessed);
+            Scalar("UPDATE USERS SET OTPGENERATEDON='2026-01-01 10:00:00' WHERE MOBILE='" + late + "'");
+            for (int i = 0; i < 5; i++)
+            {
+                Post<UserResponseObject>("VerifyOTP", Request(guessed, otp: guessedOTP == "1111" ? "2222" : "1111"));
+            }
+
+            Assert.Equal("OTP has expired. Please request a new OTP.", Post<UserResponseObject>("VerifyOTP", Request(late, otp: lateOTP)).ResponseMessage);
+            Assert.Equal("OTP has expired. Please request a new OTP.", Post<UserResponseObject>("VerifyOTP", Request(guessed, otp: guessedOTP)).ResponseMessage);
+
+            Post<UserResponseObject>("ResendOTP", Request(late));
+            string newOTP = (string)Scalar("SELECT OTP FROM USERS WHERE MOBILE='" + late + "'");
+            Assert.Equal(0, Post<UserResponseObject>("VerifyOTP", Request(late, otp: newOTP)).ResponseCode);
+        }
+
+        [Fact]
         public void ResendOTP_SendsTheOTPBySMS()
         {
             string mobile = NewMobile();
-            string otp = Register(mobile);
+            Register(mobile);
 
             UserResponseObject response = Post<UserResponseObject>("ResendOTP", Request(mobile));
 
+            string otp = (string)Scalar("SELECT OTP FROM USERS WHERE MOBILE='" + mobile + "'");
             Assert.Equal(0, response.ResponseCode);
             Assert.Contains(mobile + ": OTP to verify your mobile is " + otp, SentSMS());
         }
@@ -88,6 +120,8 @@ namespace CalmeRex.PathLab.Tests
             Assert.True(right.User.ID > 0);
             Assert.Equal(2, wrong.ResponseCode);
             Assert.Equal("Invalid Mobile Number or Password.", wrong.ResponseMessage);
+            Scalar("UPDATE USERS SET ISDELETED=1 WHERE MOBILE='" + mobile + "'");
+            Assert.Equal(2, Post<UserResponseObject>("UserLogin", Request(mobile, "secret")).ResponseCode);
         }
 
         [Fact]

@@ -82,7 +82,7 @@ namespace CalmeRex.PathLab.DAL
                     }
                     catch (Exception)
                     {
-                        //Intentionally left blank
+                        throw;
                     }
                     finally
                     {

@@ -37,7 +37,9 @@ namespace CalmeRex.PathLab.DAL
                 {
                     clsql.Connection.Open();
                 }
-                cmd = new SqlCommand("INSERT INTO USERS(MOBILE, NAME, PASSWORD, EMAIL, ISACTIVE, REGISTEREDON, LASTLOGIN, ISDELETED, OTP, OTPGENERATEDON, ISOTPVERIFIED) VALUES(@MOB, @NAME, @PASS, @EMAIL, 1, @REG, @LL, 0, @OTP, @OTPGEN, 0)", clsql.Connection);
+                //Mobile registered but not verified yet: its row is registered again
+                cmd = new SqlCommand(clsql.IsSuccess ? "UPDATE USERS SET NAME=@NAME, PASSWORD=@PASS, EMAIL=@EMAIL, ISACTIVE=1, REGISTEREDON=@REG, LASTLOGIN=@LL, ISDELETED=0, OTP=@OTP, OTPGENERATEDON=@OTPGEN, ISOTPVERIFIED=0, OTPATTEMPTS=0 WHERE MOBILE=@MOB"
+                    : "INSERT INTO USERS(MOBILE, NAME, PASSWORD, EMAIL, ISACTIVE, REGISTEREDON, LASTLOGIN, ISDELETED, OTP, OTPGENERATEDON, ISOTPVERIFIED) VALUES(@MOB, @NAME, @PASS, @EMAIL, 1, @REG, @LL, 0, @OTP, @OTPGEN, 0)", clsql.Connection);
                 cmd.Parameters.AddWithValue("@MOB", request.User.Mobile);
                 cmd.Parameters.AddWithValue("@NAME", request.User.Name);
                 cmd.Parameters.AddWithValue("@PASS", new Encryptor().Encrypt(request.User.UnencryptedPassword));
@@ -90,7 +92,7 @@ namespace CalmeRex.PathLab.DAL
         { 
             try
             {
-                SqlCommand cmd = new SqlCommand("SELECT MOBILE, NAME, REGISTEREDON, OTP, ISOTPVERIFIED FROM USERS WHERE MOBILE=@MOBILE AND ISDELETED=0", clsql.Connection);
+                SqlCommand cmd = new SqlCommand("SELECT MOBILE, NAME, REGISTEREDON, OTP, OTPGENERATEDON, OTPATTEMPTS, ISOTPVERIFIED FROM USERS WHERE MOBILE=@MOBILE AND ISDELETED=0", clsql.Connection);
                 cmd.Parameters.AddWithValue("@MOBILE", request.User.Mobile);
                 DataTable dt = clsql.DisplayData(cmd);
 
@@ -104,6 +106,12 @@ namespace CalmeRex.PathLab.DAL
                     if (isOTPVerified)
                     {
                         throw new CustomException("OTP has already been verified. Please login to continue.");
+                    }
+
+                    //An OTP is good for 15 minutes and 5 attempts; ResendOTP sends a new one
+                    if (Convert.ToInt32(dt.Rows[0]["OTPATTEMPTS"]) >= 5 || Convert.ToDateTime(dt.Rows[0]["OTPGENERATEDON"]).AddMinutes(15) < clsql.GetIndianStandardTime())
+                    {
+                        throw new CustomException("OTP has expired. Please request a new OTP.");
                     }
 
                     if (request.User.OTP == OTP)
@@ -145,6 +153,9 @@ namespace CalmeRex.PathLab.DAL
                     }
                     else
                     {
+                        cmd = new SqlCommand("UPDATE USERS SET OTPATTEMPTS=OTPATTEMPTS+1 WHERE MOBILE=@MOBILE", clsql.Connection);
+                        cmd.Parameters.AddWithValue("@MOBILE", request.User.Mobile);
+                        clsql.InsertData(cmd);
                         throw new CustomException("Invalid OTP. Please try again.");
                     }
 
@@ -171,16 +182,22 @@ namespace CalmeRex.PathLab.DAL
 
                 if (clsql.IsSuccess)
                 {
+                    string OTP = GenerateOTP();
+                    cmd = new SqlCommand("UPDATE USERS SET OTP=@OTP, OTPGENERATEDON=@OTPGEN, OTPATTEMPTS=0 WHERE MOBILE=@MOBILE AND ISDELETED=0", clsql.Connection);
+                    cmd.Parameters.AddWithValue("@OTP", OTP);
+                    cmd.Parameters.AddWithValue("@OTPGEN", clsql.GetIndianStandardTime());
+                    cmd.Parameters.AddWithValue("@MOBILE", request.User.Mobile);
+                    clsql.InsertData(cmd);
                     try
                     {
-                        string message = "OTP to verify your mobile is " + Convert.ToString(dt.Rows[0]["OTP"]);
+                        string message = "OTP to verify your mobile is " + OTP;
 
                         OtherDAL otherDAL = new OtherDAL();
                         otherDAL.SendSMS(request.User.Mobile, message);
                     }
                     catch (Exception)
                     {
-
+                        throw;
                     }
 
                     return new UserResponseObject
@@ -204,7 +221,7 @@ namespace CalmeRex.PathLab.DAL
         {
             try
             {
-                SqlCommand cmd = new SqlCommand("SELECT ID, NAME, PASSWORD, ISACTIVE, OTP, ISOTPVERIFIED, REGISTEREDON FROM USERS WITH(NOLOCK) WHERE MOBILE=@MOB", clsql.Connection);
+                SqlCommand cmd = new SqlCommand("SELECT ID, NAME, PASSWORD, ISACTIVE, OTP, ISOTPVERIFIED, REGISTEREDON FROM USERS WITH(NOLOCK) WHERE MOBILE=@MOB AND ISDELETED=0", clsql.Connection);
                 cmd.Parameters.AddWithValue("@MOB", request.User.Mobile);
      
                 DataTable dtResult = clsql.DisplayData(cmd);
