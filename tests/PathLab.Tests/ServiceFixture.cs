@@ -17,7 +17,7 @@ namespace CalmeRex.PathLab.Tests
     {
         public static readonly string Root = FindRoot();
         public static readonly Configuration Config = ConfigurationManager.OpenMappedExeConfiguration(
-            new ExeConfigurationFileMap { ExeConfigFilename = Path.Combine(Root, "002_CoreService", "App.config") }, ConfigurationUserLevel.None);
+            new ExeConfigurationFileMap { ExeConfigFilename = Path.Combine(Root, "CoreService", "App.config") }, ConfigurationUserLevel.None);
         public static readonly string ServiceURL = Config.AppSettings.Settings["ServiceURL"].Value;
         public const string ApiUser = "tester", ApiKey = "test-key", IP = "127.0.0.1", Account = ApiUser + "/" + ApiKey;
         private static int mobiles;
