@@ -28,8 +28,7 @@ namespace CalmeRex.PathLab.BLL
                 if (apiResponse.ResponseCode == 0)
                 {
                     AreaDAL areaDAL = new AreaDAL();
-                    AreaResponseObject result = areaDAL.GetAreaByDistrict(dist);
-                    return result;
+                    return areaDAL.GetAreaByDistrict(dist);
                 }
                 else
                 {

@@ -19,8 +19,7 @@ namespace CalmeRex.PathLab.BLL
                 if (apiResponse.ResponseCode == 0)
                 {
                     NotificationDAL notificationDAL = new NotificationDAL();
-                    NotificationItemResponseObject result = notificationDAL.SendNotification(request);
-                    return result;
+                    return notificationDAL.SendNotification(request);
                 }
                 else
                 {

@@ -19,8 +19,7 @@ namespace CalmeRex.PathLab.BLL
                 if (apiResponse.ResponseCode == 0)
                 {
                     OrderDAL orderDAL = new OrderDAL();
-                    OrderResponseObject result = orderDAL.PlaceOrder(request);
-                    return result;
+                    return orderDAL.PlaceOrder(request);
                 }
                 else
                 {
@@ -56,8 +55,7 @@ namespace CalmeRex.PathLab.BLL
                 if (apiResponse.ResponseCode == 0)
                 {
                     OrderDAL orderDAL = new OrderDAL();
-                    OrderResponseObject result = orderDAL.RejectOrder(request);
-                    return result;
+                    return orderDAL.RejectOrder(request);
                 }
                 else
                 {
@@ -102,8 +100,7 @@ namespace CalmeRex.PathLab.BLL
                 if (apiResponse.ResponseCode == 0)
                 {
                     OrderDAL orderDAL = new OrderDAL();
-                    OrderResponseObject result = orderDAL.GetAllOrdersByUser(userId);
-                    return result;
+                    return orderDAL.GetAllOrdersByUser(userId);
                 }
                 else
                 {
@@ -141,8 +138,7 @@ namespace CalmeRex.PathLab.BLL
                 if (apiResponse.ResponseCode == 0)
                 {
                     OrderDAL orderDAL = new OrderDAL();
-                    OrderResponseObject result = orderDAL.GetAllCompletedOrders();
-                    return result;
+                    return orderDAL.GetAllCompletedOrders();
                 }
                 else
                 {
@@ -180,8 +176,7 @@ namespace CalmeRex.PathLab.BLL
                 if (apiResponse.ResponseCode == 0)
                 {
                     OrderDAL orderDAL = new OrderDAL();
-                    OrderResponseObject result = orderDAL.GetAllPendingOrders();
-                    return result;
+                    return orderDAL.GetAllPendingOrders();
                 }
                 else
                 {
@@ -219,8 +214,7 @@ namespace CalmeRex.PathLab.BLL
                 if (apiResponse.ResponseCode == 0)
                 {
                     OrderDAL orderDAL = new OrderDAL();
-                    OrderResponseObject result = orderDAL.GetAllRejectedOrders();
-                    return result;
+                    return orderDAL.GetAllRejectedOrders();
                 }
                 else
                 {
@@ -265,8 +259,7 @@ namespace CalmeRex.PathLab.BLL
                 if (apiResponse.ResponseCode == 0)
                 {
                     OrderDAL orderDAL = new OrderDAL();
-                    OrderResponseObject result = orderDAL.GetOrderByID(orderId);
-                    return result;
+                    return orderDAL.GetOrderByID(orderId);
                 }
                 else
                 {
@@ -311,8 +304,7 @@ namespace CalmeRex.PathLab.BLL
                 if (apiResponse.ResponseCode == 0)
                 {
                     OrderDAL orderDAL = new OrderDAL();
-                    OrderResponseObject result = orderDAL.GetOrdersByArea(areaId);
-                    return result;
+                    return orderDAL.GetOrdersByArea(areaId);
                 }
                 else
                 {

@@ -22,8 +22,7 @@ namespace CalmeRex.PathLab.BLL
                 if (apiResponse.ResponseCode == 0)
                 {
                     OtherDAL otherDAL = new OtherDAL();
-                    ResponseObject result = otherDAL.GetLookupValue(lutid);
-                    return result;
+                    return otherDAL.GetLookupValue(lutid);
                 }
                 else
                 {

@@ -19,8 +19,7 @@ namespace CalmeRex.PathLab.BLL
                 if (apiResponse.ResponseCode == 0)
                 {
                     PackageDAL packageDAL = new PackageDAL();
-                    PackageResponseObject result = packageDAL.AddPackages(request);
-                    return result;
+                    return packageDAL.AddPackages(request);
                 }
                 else
                 {
@@ -56,8 +55,7 @@ namespace CalmeRex.PathLab.BLL
                 if (apiResponse.ResponseCode == 0)
                 {
                     PackageDAL packageDAL = new PackageDAL();
-                    PackageResponseObject result = packageDAL.PackageTestMapping(request);
-                    return result;
+                    return packageDAL.PackageTestMapping(request);
                 }
                 else
                 {
@@ -95,8 +93,7 @@ namespace CalmeRex.PathLab.BLL
                 if (apiResponse.ResponseCode == 0)
                 {
                     PackageDAL packageDAL = new PackageDAL();
-                    PackageResponseObject result = packageDAL.GetAllPackages();
-                    return result;
+                    return packageDAL.GetAllPackages();
                 }
                 else
                 {
@@ -134,8 +131,7 @@ namespace CalmeRex.PathLab.BLL
                 if (apiResponse.ResponseCode == 0)
                 {
                     PackageDAL packageDAL = new PackageDAL();
-                    PackageResponseObject result = packageDAL.GetFeaturedPackages();
-                    return result;
+                    return packageDAL.GetFeaturedPackages();
                 }
                 else
                 {
@@ -180,8 +176,7 @@ namespace CalmeRex.PathLab.BLL
                 if (apiResponse.ResponseCode == 0)
                 {
                     PackageDAL packageDAL = new PackageDAL();
-                    PackageResponseObject result = packageDAL.GetRandomPackagesForSidebar(packID);
-                    return result;
+                    return packageDAL.GetRandomPackagesForSidebar(packID);
                 }
                 else
                 {
@@ -226,8 +221,7 @@ namespace CalmeRex.PathLab.BLL
                 if (apiResponse.ResponseCode == 0)
                 {
                     PackageDAL packageDAL = new PackageDAL();
-                    PackageResponseObject result = packageDAL.GetPackageByID(packID);
-                    return result;
+                    return packageDAL.GetPackageByID(packID);
                 }
                 else
                 {

@@ -28,8 +28,7 @@ namespace CalmeRex.PathLab.BLL
                 if (apiResponse.ResponseCode == 0)
                 {
                     PathReportDAL reportDAL = new PathReportDAL();
-                    PathReportItemResponseObject result = reportDAL.GetReportsByOrder(orderId);
-                    return result;
+                    return reportDAL.GetReportsByOrder(orderId);
                 }
                 else
                 {
@@ -74,8 +73,7 @@ namespace CalmeRex.PathLab.BLL
                 if (apiResponse.ResponseCode == 0)
                 {
                     PathReportDAL reportDAL = new PathReportDAL();
-                    PathReportItemResponseObject result = reportDAL.GetReportsByUser(userId);
-                    return result;
+                    return reportDAL.GetReportsByUser(userId);
                 }
                 else
                 {

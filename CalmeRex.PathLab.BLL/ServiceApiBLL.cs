@@ -72,8 +72,7 @@ namespace CalmeRex.PathLab.BLL
                 if (response.ResponseCode == 0)
                 {
                     TestDAL objTestDAL = new TestDAL();
-                    TestResponseObject dalResponse = objTestDAL.GetAllTests();
-                    return dalResponse;
+                    return objTestDAL.GetAllTests();
                 }
                 else
                 {
@@ -103,8 +102,7 @@ namespace CalmeRex.PathLab.BLL
                 if (response.ResponseCode == 0)
                 {
                     TestDAL objTestDAL = new TestDAL();
-                    TestResponseObject dalResponse = objTestDAL.GetRandomTestsForSidebar(testID);
-                    return dalResponse;
+                    return objTestDAL.GetRandomTestsForSidebar(testID);
                 }
                 else
                 {
@@ -134,8 +132,7 @@ namespace CalmeRex.PathLab.BLL
                 if (response.ResponseCode == 0)
                 {
                     TestDAL objTestDAL = new TestDAL();
-                    TestResponseObject dalResponse = objTestDAL.GetTestByID(testIDInt);
-                    return dalResponse;
+                    return objTestDAL.GetTestByID(testIDInt);
                 }
                 else
                 {
@@ -165,8 +162,7 @@ namespace CalmeRex.PathLab.BLL
                 if (response.ResponseCode == 0)
                 {
                     UserDAL objUserDAL = new UserDAL();
-                    UserResponseObject dalResponse = objUserDAL.RegisterUser(request);
-                    return dalResponse;
+                    return objUserDAL.RegisterUser(request);
                 }
                 else
                 {
@@ -191,8 +187,7 @@ namespace CalmeRex.PathLab.BLL
                 if (response.ResponseCode == 0)
                 {
                     UserDAL objUserDAL = new UserDAL();
-                    UserResponseObject dalResponse = objUserDAL.VerifyOTP(request);
-                    return dalResponse;
+                    return objUserDAL.VerifyOTP(request);
                 }
                 else
                 {
@@ -217,8 +212,7 @@ namespace CalmeRex.PathLab.BLL
                 if (response.ResponseCode == 0)
                 {
                     UserDAL objUserDAL = new UserDAL();
-                    UserResponseObject dalResponse = objUserDAL.ResendOTP(request);
-                    return dalResponse;
+                    return objUserDAL.ResendOTP(request);
                 }
                 else
                 {
@@ -243,8 +237,7 @@ namespace CalmeRex.PathLab.BLL
                 if (response.ResponseCode == 0)
                 {
                     UserDAL objUserDAL = new UserDAL();
-                    UserResponseObject dalResponse = objUserDAL.UserLogin(request);
-                    return dalResponse;
+                    return objUserDAL.UserLogin(request);
                 }
                 else
                 {
@@ -269,8 +262,7 @@ namespace CalmeRex.PathLab.BLL
                 if (response.ResponseCode == 0)
                 {
                     UserDAL objUserDAL = new UserDAL();
-                    UserResponseObject dalResponse = objUserDAL.GetUserByMobile(mobile);
-                    return dalResponse;
+                    return objUserDAL.GetUserByMobile(mobile);
                 }
                 else
                 {

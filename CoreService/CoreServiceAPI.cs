@@ -32,15 +32,13 @@ namespace CalmeRex.PathLab.CoreService
         public PackageResponseObject AddPackages(PackageRequestObject request)
         {
             PackageBLL bll = BLLFactory.Instance.PackageBLL;
-            PackageResponseObject response = bll.AddPackages(request);
-            return response;
+            return bll.AddPackages(request);
         }
 
         public PackageResponseObject PackageTestMapping(PackageRequestObject request)
         {
             PackageBLL bll = BLLFactory.Instance.PackageBLL;
-            PackageResponseObject response = bll.PackageTestMapping(request);
-            return response;
+            return bll.PackageTestMapping(request);
         }
 
         public PackageResponseObject GetAllPackages(string apiUser, string apiKey)
@@ -87,8 +85,7 @@ namespace CalmeRex.PathLab.CoreService
         public UserResponseObject RegisterUser(UserRequestObject request)
         {
             UserBLL bll = BLLFactory.Instance.UserBLL;
-            UserResponseObject response = bll.RegisterUser(request);
-            return response;
+            return bll.RegisterUser(request);
         }
 
         public UserResponseObject VerifyOTP(UserRequestObject request)
@@ -106,8 +103,7 @@ namespace CalmeRex.PathLab.CoreService
         public UserResponseObject UserLogin(UserRequestObject request)
         {
             UserBLL bll = BLLFactory.Instance.UserBLL;
-            UserResponseObject response = bll.UserLogin(request);
-            return response;
+            return bll.UserLogin(request);
         }
 
         public UserResponseObject GetUserByMobile(string apiUser, string apiKey, string mobile)
@@ -119,15 +115,13 @@ namespace CalmeRex.PathLab.CoreService
         public OrderResponseObject PlaceOrder(OrderRequestObject request)
         {
             OrderBLL bll = BLLFactory.Instance.OrderBLL;
-            OrderResponseObject response = bll.PlaceOrder(request);
-            return response;
+            return bll.PlaceOrder(request);
         }
 
         public OrderResponseObject RejectOrder(OrderRequestObject request)
         {
             OrderBLL bll = BLLFactory.Instance.OrderBLL;
-            OrderResponseObject response = bll.RejectOrder(request);
-            return response;
+            return bll.RejectOrder(request);
         }
 
         public OrderResponseObject GetAllOrdersByUser(string apiUser, string apiKey, string user)
@@ -168,8 +162,7 @@ namespace CalmeRex.PathLab.CoreService
         public NotificationItemResponseObject SendNotification(NotificationItemRequestObject request)
         {
             NotificationBLL bll = BLLFactory.Instance.NotificationBLL;
-            NotificationItemResponseObject response = bll.SendNotification(request);
-            return response;
+            return bll.SendNotification(request);
         }
 
         public PathReportItemResponseObject GetReportsByOrder(string apiUser, string apiKey, string order)
