@@ -46,12 +46,10 @@ namespace CalmeRex.PathLab.DAL
                 int Rows = cmd.ExecuteNonQuery();
                 if(Rows>0)
                 {
-                    OrderResponseObject  response = new OrderResponseObject 
+                    return new OrderResponseObject 
                     { 
                      ResponseCode=Convert.ToInt32(prmCode.Value), ResponseMessage=Convert.ToString(prmMsg.Value)
                     };
-
-                    return response;
                 }
                 else
                 {

@@ -17,7 +17,7 @@ namespace CalmeRex.PathLab.DAL
                 SqlCommand cmd = new SqlCommand(query);
                 cmd.Parameters.AddWithValue("@LUTID", lutid);
                 
-                System.Data.DataTable dt = clsql.DisplayData(cmd);
+                DataTable dt = clsql.DisplayData(cmd);
                 if (clsql.IsSuccess)
                 {
                     ResponseObject result = new ResponseObject();

@@ -42,7 +42,7 @@ namespace CalmeRex.PathLab.DAL
                     objAPI.APIKey = dr.GetString(n);
 
                     n = dr.GetOrdinal("BypassIP");
-                    objAPI.BypassIPCheck = dr.GetString(n) == "1" ? true : false;
+                    objAPI.BypassIPCheck = dr.GetString(n) == "1";
 
                     n = dr.GetOrdinal("CreatedOn");
                     objAPI.CreatedOn = dr.GetDateTime(n);
@@ -51,7 +51,7 @@ namespace CalmeRex.PathLab.DAL
                     objAPI.IPAddress = dr.GetString(n);
 
                     n = dr.GetOrdinal("IsActive");
-                    objAPI.IsActive = dr.GetString(n) == "1" ? true : false;
+                    objAPI.IsActive = dr.GetString(n) == "1";
 
                     n = dr.GetOrdinal("UsageCount");
                     objAPI.UsageCount = dr.GetInt64(n);
@@ -63,14 +63,12 @@ namespace CalmeRex.PathLab.DAL
                     objAPI.UserID = dr.GetString(n);
                 }
 
-                ServiceAPIResponseObject objResponse = new ServiceAPIResponseObject
+                return new ServiceAPIResponseObject
                 {
                     ResponseCode = (objAPI != null && objAPI.ID != 0) ? 0 : 1,
                     ResponseMessage = (objAPI != null && objAPI.ID != 0) ? "Success" : "No data found.",
                     ServiceAPI = objAPI
                 };
-
-                return objResponse;
 
             }
             catch (Exception ex)
@@ -113,12 +111,11 @@ namespace CalmeRex.PathLab.DAL
                     responseMessage
                 });
 
-                ServiceAPIResponseObject objResponse = new ServiceAPIResponseObject
+                return new ServiceAPIResponseObject
                 {
                     ResponseCode = Convert.ToInt32(responseCode.Value),
                     ResponseMessage = Convert.ToString(responseMessage.Value)
                 };
-                return objResponse;
             }
             catch (Exception ex)
             {

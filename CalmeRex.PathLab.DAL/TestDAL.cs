@@ -21,7 +21,7 @@ namespace CalmeRex.PathLab.DAL
                 {
                     List<Test> tests = dtResult.AsEnumerable().Select(dr => new Test
                     {
-                        ID = (long)Convert.ToInt32(dr["ID"]),
+                        ID = Convert.ToInt32(dr["ID"]),
                         CreatedOn = Convert.ToDateTime(dr["CreatedOn"]).ToString("dd-MM-yyyy"),
                         Description = Convert.ToString(dr["Description"]),
                         Discount = Convert.ToDecimal(dr["Discount"]),
@@ -66,7 +66,7 @@ namespace CalmeRex.PathLab.DAL
                 {
                     List<Test> tests = dtResult.AsEnumerable().Select(dr => new Test
                     {
-                        ID = (long)Convert.ToInt32(dr["ID"]),
+                        ID = Convert.ToInt32(dr["ID"]),
                         CreatedOn = Convert.ToDateTime(dr["CreatedOn"]).ToString("dd-MM-yyyy"),
                         Description = Convert.ToString(dr["Description"]),
                         Discount = Convert.ToDecimal(dr["Discount"]),
@@ -111,7 +111,7 @@ namespace CalmeRex.PathLab.DAL
                 {
                     Test test = dtResult.AsEnumerable().Select(dr => new Test
                     {
-                        ID = (long)Convert.ToInt32(dr["ID"]),
+                        ID = Convert.ToInt32(dr["ID"]),
                         CreatedOn = Convert.ToDateTime(dr["CreatedOn"]).ToString("dd-MM-yyyy"),
                         Description = Convert.ToString(dr["Description"]),
                         Discount = Convert.ToDecimal(dr["Discount"]),
