@@ -41,8 +41,7 @@ namespace CalmeRex.PathLab.DAL
             }
             catch (Exception)
             {
-                return new ResponseObject { ResponseCode = 1, ResponseMessage="No data found." };
-                
+                throw;
             }
             finally
             {

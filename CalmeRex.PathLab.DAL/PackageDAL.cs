@@ -188,7 +188,7 @@ namespace CalmeRex.PathLab.DAL
         {
             try
             {
-                SqlCommand cmd = new SqlCommand("SELECT TOP 5 ID, PACKAGENAME, DESCRIPTION, RATE, DISCOUNT, ISVISIBLE, CREATEDON, KEYWORD, ISFEATUREDITEM, LONGDESCRIPTION FROM PACKAGES WHERE ID!=@PID", clsql.Connection);
+                SqlCommand cmd = new SqlCommand("SELECT TOP 5 ID, PACKAGENAME, DESCRIPTION, RATE, DISCOUNT, ISVISIBLE, CREATEDON, KEYWORD, ISFEATUREDITEM, LONGDESCRIPTION FROM PACKAGES WHERE ID!=@PID ORDER BY NEWID()", clsql.Connection);
                 cmd.Parameters.AddWithValue("@PID", packageToIgnore);
                 DataTable dt = clsql.DisplayData(cmd);
                 if (clsql.IsSuccess)

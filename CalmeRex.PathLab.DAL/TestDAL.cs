@@ -58,7 +58,7 @@ namespace CalmeRex.PathLab.DAL
         {
             try
             {
-                SqlCommand cmd = new SqlCommand("SELECT ID, CODE, TESTNAME, DESCRIPTION, PRETESTINFO, RATE, DISCOUNT, CREATEDON, ISVISIBLE, REPORTDELIVERYTIMELINE, STORAGEGUIDELINE, KEYWORD FROM TESTS WHERE ID!=@TID", clsql.Connection);
+                SqlCommand cmd = new SqlCommand("SELECT ID, CODE, TESTNAME, DESCRIPTION, PRETESTINFO, RATE, DISCOUNT, CREATEDON, ISVISIBLE, REPORTDELIVERYTIMELINE, STORAGEGUIDELINE, KEYWORD FROM TESTS WHERE ID!=@TID ORDER BY NEWID()", clsql.Connection);
                 cmd.Parameters.AddWithValue("@TID", testToIgnore);
                 DataTable dtResult = clsql.DisplayData(cmd);
 

@@ -16,7 +16,7 @@ namespace CalmeRex.PathLab.Tests
         }
 
         [Fact]
-        public void GetLookupValue_AnswersTheListsItemsInOrderWithoutDeletedOnes()
+        public void GetLookupValue_AnswersTheListsItemsInOrderWithoutDeletedOnesAndNothingForAnUnknownList()
         {
             Insert("INSERT INTO COMMONLOOKUP(LUTID, LUTCODE, LUTDESCRIPTION, ORDERING) VALUES('GENDER', 'F', 'Female', 2)");
             Insert("INSERT INTO COMMONLOOKUP(LUTID, LUTCODE, LUTDESCRIPTION, ORDERING) VALUES('GENDER', 'M', 'Male', 1)");
@@ -26,6 +26,10 @@ namespace CalmeRex.PathLab.Tests
 
             Assert.Equal(0, response.ResponseCode);
             Assert.Equal(new[] { "M", "F" }, response.LookupItems.Select(i => i.LutCode));
+
+            ResponseObject empty = Get<ResponseObject>("GetLookupValue/" + Account + "/NOSUCHLIST");
+            Assert.Equal(2, empty.ResponseCode);
+            Assert.Equal("No data found.", empty.ResponseMessage);
         }
 
         [Fact]

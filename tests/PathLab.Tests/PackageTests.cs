@@ -82,7 +82,7 @@ namespace CalmeRex.PathLab.Tests
         }
 
         [Fact]
-        public void GetRandomPackagesForSidebar_AnswersUpToFiveOthers()
+        public void GetRandomPackagesForSidebar_AnswersUpToFiveOthersAtRandom()
         {
             int ignored = AddPackage("Sidebar", 0);
             for (int i = 0; i < 5; i++)
@@ -95,6 +95,7 @@ namespace CalmeRex.PathLab.Tests
             Assert.Equal(0, response.ResponseCode);
             Assert.Equal(5, response.Packages.Count);
             Assert.DoesNotContain(ignored, response.Packages.Select(p => p.ID));
+            Assert.True(Enumerable.Range(0, 10).Select(i => string.Join(",", Get<PackageResponseObject>("GetRandomPackagesForSidebar/" + Account + "/" + ignored).Packages.Select(p => p.ID))).Distinct().Count() > 1);
         }
 
         [Fact]
@@ -122,15 +123,19 @@ namespace CalmeRex.PathLab.Tests
         }
 
         [Fact]
-        public void GetRandomTestsForSidebar_AnswersTheOtherTests()
+        public void GetRandomTestsForSidebar_AnswersTheOtherTestsAtRandom()
         {
             int ignored = AddTest("ESR"), other = AddTest("CRP");
+            AddTest("LFT");
+            AddTest("KFT");
+            AddTest("TSH");
 
             TestResponseObject response = Get<TestResponseObject>("GetRandomTestsForSidebar/" + Account + "/" + ignored);
 
             Assert.Equal(0, response.ResponseCode);
             Assert.Contains((long)other, response.Tests.Select(t => t.ID));
             Assert.DoesNotContain((long)ignored, response.Tests.Select(t => t.ID));
+            Assert.True(Enumerable.Range(0, 10).Select(i => string.Join(",", Get<TestResponseObject>("GetRandomTestsForSidebar/" + Account + "/" + ignored).Tests.Select(t => t.ID))).Distinct().Count() > 1);
         }
 
         [Fact]
